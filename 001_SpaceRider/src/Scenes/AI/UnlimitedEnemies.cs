@@ -1,0 +1,9 @@
+using Godot;
+
+namespace SpaceRider.scenes.AI
+{
+    public class UnlimitedEnemies : SpaceRider_Client.Global.UnlimitedEnemies
+    {
+
+    }
+}

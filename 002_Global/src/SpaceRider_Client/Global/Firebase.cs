@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Godot;
+using SpaceRider_Client.Classes;
+using System.Text;
+using GDC = Godot.Collections;
+
+namespace SpaceRider_Client.Global
+{
+    public class Firebase : Node
+    {
+        private ASCIIEncoding AsciiDecode;
+        private AnonymousUser UserLoginData;
+        private Node Globals;
+        protected static string FireBaseDB { get; set; }
+        protected static string APIKey { get; set; }
+        private string SignInURL { get; set; }
+        private string TokenSignInURL { get; set; }
+
+        public override void _Ready()
+        {
+
+            Globals = GetNode($"/root/Globals");
+            SignInURL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=" + APIKey; ;
+            TokenSignInURL = "https://securetoken.googleapis.com/v1/token?key=" + APIKey;
+            AsciiDecode = new ASCIIEncoding();
+        }
+        public async void SignInAnonymously(HTTPRequest httpRequest)
+        {
+        try{
+            Dictionary<string, bool> postData = new Dictionary<string, bool>();
+            postData.Add("returnSecureToken", true);
+            httpRequest.Request(SignInURL, null, true, HTTPClient.Method.Post, Newtonsoft.Json.JsonConvert.SerializeObject(postData));
+
+            object[] userlogindata = await ToSignal(httpRequest, "request_completed");
+            if ((int)(userlogindata[1]) == 200)
+            {
+                UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                Globals.Set("game/Token", UserLoginData.IdToken);
+                Globals.Set("user/UserId", UserLoginData.UserId);
+                Globals.Call("Save_GameData", UserLoginData.UserId, UserLoginData.RefreshToken );
+                SavePlayerScore(httpRequest, int.Parse(Globals.Get("game/Player_Score").ToString()), Globals.Get("game/Player_Name").ToString());
+            }
+            else
+            {
+                FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                GD.Print(er.Error.Message);
+            }
+        }catch(Exception E){
+            GD.Print(E.Message, " Firebase - SignInAnonymously");
+        }
+        }
+        private async void TokenSignIn(string userLocalTokenId, HTTPRequest httpRequest)
+        {
+            try
+            {
+                Dictionary<string, string> postData = new Dictionary<string, string>
+            {
+                { "grant_type", "refresh_token" },
+                { "refresh_token", userLocalTokenId }
+
+            };
+                httpRequest.Request(TokenSignInURL, null, true, HTTPClient.Method.Post, JsonConvert.SerializeObject(postData));
+
+                object[] userlogindata = await ToSignal(httpRequest, "request_completed");
+                if ((int)(userlogindata[1]) == 200)
+                {
+                    UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                    Globals.Set("game/Token", UserLoginData.IdToken);
+                    Globals.Set("user/UserId", UserLoginData.UserId);
+                    Globals.Call("Save_GameData", UserLoginData.UserId, UserLoginData.RefreshToken);
+
+                }
+                else
+                {
+                    FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                    if (!er.Error.Message.Contains("TOKEN_EXPIRED"))
+                        SignInAnonymously(httpRequest);
+                    GD.Print(er.Error.Message);
+                }
+
+
+            }
+            catch (Exception E)
+            {
+                GD.Print(E.Message, " Firebase - TokenSignIn");
+                return;
+            }
+        }
+
+        private async void GetScores(HTTPRequest httpRequest)//Gets the scores from the database
+        {
+            try
+            {
+                  string path = Globals.Get("game/Token").ToString();
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores.json?access_token=" + path), null, true, HTTPClient.Method.Get, "");
+
+            object[] userlogindata = await ToSignal(httpRequest, "request_completed");
+            if ((int)(userlogindata[1]) != 200)
+            {
+                GD.Print(AsciiDecode.GetString((byte[])userlogindata[3]));
+            }
+            }
+            catch (Exception E)
+            {
+                GD.Print(E.Message, "Firebase - GetScores");
+            }
+           
+        }
+        private async void SavePlayerScore(HTTPRequest httpRequest, int score, string name)//Saves the player's score in the database
+        {
+          try
+          {
+               string path = Globals.Get("game/Token").ToString();
+            string json = JsonConvert.SerializeObject(new Dictionary<string, PlayerGameInfo>() {
+                { UserLoginData.UserId, new PlayerGameInfo(){Name = name, PlayerScore = score } }
+                });
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/.json?access_token=" + path), null, true, HTTPClient.Method.Patch, json);
+            GD.Print(json);
+            object[] data = await ToSignal(httpRequest, "request_completed");
+            if ((int)(data[1]) == 200)
+            {
+                GD.Print("Player saved on database. ", AsciiDecode.GetString((byte[])data[3]));
+            }
+            else
+            {
+                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+            }
+          }
+          catch (System.Exception E)
+          {
+                GD.Print(E.Message, "Firebase - GetPlayerScore");
+          }
+       
+        }
+        private async void UpdatePlayerScore(HTTPRequest httpRequest, int score)//Saves the player's score in the database
+        {
+           try
+           {
+               string path = Globals.Get("game/Token").ToString();
+            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = Globals.Get("game/Player_Name").ToString(), PlayerScore = score});
+            string urlPath = "/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path;
+            httpRequest.Request(FireBaseDB + urlPath , null, true, HTTPClient.Method.Patch, json);
+            object[] data = await ToSignal(httpRequest, "request_completed");
+            if ((int)(data[1]) == 200)
+            {
+                GD.Print("Player's score was updated. ", AsciiDecode.GetString((byte[])data[3]));
+            }
+            else
+            {
+                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+            }
+           }
+           catch (System.Exception E)
+           {
+                GD.Print(E.Message, "Firebase - GetPlayerScore");
+           }
+            
+        }
+        private async void UpdatePlayerName(HTTPRequest httpRequest, string name)//Saves the player's name in the database
+        {
+          try
+          {
+                string path = Globals.Get("game/Token").ToString();
+            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = name, PlayerScore = int.Parse(Globals.Get("game/Player_Score").ToString())});
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path), null, true, HTTPClient.Method.Patch, json);
+            object[] data = await ToSignal(httpRequest, "request_completed");
+            if ((int)(data[1]) == 200)
+            {
+                GD.Print("Player's name was updated ", AsciiDecode.GetString((byte[])data[3]));
+            }
+            else
+            {
+                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+            }
+          }catch (System.Exception E)
+          {
+                GD.Print(E.Message, "Firebase - GetPlayerScore");
+          }
+          
+        }
+
+    }
+}
