@@ -16,7 +16,7 @@ internal class ExpiryGuard {
         if (System.Math.Abs(v.Days) < 14) {
             return;
         }
-        throw new System.Exception(StringTable.pyM1eVFCveMv9BuGJ6(21052));
+        throw new System.Exception(StringTable.Get(21052));
     }
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
