@@ -13,6 +13,7 @@ namespace SpaceRider.scenes.player
         {
         
             Animation = GetNode<AnimationPlayer>("AnimationPlayer");
+            Animation.Connect("animation_finished", this, "OnAnimayionFinished");
             Animation.Play("applied");
         }
         /// <summary>

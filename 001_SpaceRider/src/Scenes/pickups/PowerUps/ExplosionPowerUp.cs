@@ -4,7 +4,7 @@ using Godot;
 namespace SpaceRider.scenes.pickups.PowerUps
 {
    
-    public abstract class ExplosionPowerUp : PowerUp
+    public class ExplosionPowerUp : PowerUp
     {
         
         

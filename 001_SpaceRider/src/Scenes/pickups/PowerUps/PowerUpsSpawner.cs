@@ -25,9 +25,9 @@ namespace SpaceRider.scenes.pickups.PowerUps
         }
         public override void _Process(float delta)
         {
-            float PlayerY = Player.Position.x;
+            float PlayerY = Player.Position.y;
            
-            if (Position.x - PlayerY > -5000)
+            if (Position.y - PlayerY > -5000)
             {
                 // Adds the prepared instance to the sibling PowerUps node, then frees this spawner
                 // so it spawns only once.

@@ -2,7 +2,7 @@ using Godot;
 
 namespace SpaceRider.scenes.pickups.PowerUps
 {
-    public abstract class ShieldPowerUp : PowerUp
+    public class ShieldPowerUp : PowerUp
     {
         
        
