@@ -21,7 +21,7 @@ namespace SpaceRider_Client.Global
         public override void _Ready()
         {
 
-            Globals = GetNode($"/root/Globals");
+            Globals = GetNode($"/root/global_variables");
             SignInURL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=" + APIKey; ;
             TokenSignInURL = "https://securetoken.googleapis.com/v1/token?key=" + APIKey;
             AsciiDecode = new ASCIIEncoding();
@@ -37,10 +37,10 @@ namespace SpaceRider_Client.Global
             if ((int)(userlogindata[1]) == 200)
             {
                 UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
-                Globals.Set("game/Token", UserLoginData.IdToken);
-                Globals.Set("user/UserId", UserLoginData.UserId);
-                Globals.Call("Save_GameData", UserLoginData.UserId, UserLoginData.RefreshToken );
-                SavePlayerScore(httpRequest, int.Parse(Globals.Get("game/Player_Score").ToString()), Globals.Get("game/Player_Name").ToString());
+                Globals.Set("player_token", UserLoginData.IdToken);
+                Globals.Set("player_local_id", UserLoginData.UserId);
+                Globals.Call("userdata_save", UserLoginData.UserId, UserLoginData.RefreshToken );
+                SavePlayerScore(httpRequest, int.Parse(Globals.Get("player_highest_score").ToString()), Globals.Get("player_name").ToString());
             }
             else
             {
@@ -67,9 +67,9 @@ namespace SpaceRider_Client.Global
                 if ((int)(userlogindata[1]) == 200)
                 {
                     UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
-                    Globals.Set("game/Token", UserLoginData.IdToken);
-                    Globals.Set("user/UserId", UserLoginData.UserId);
-                    Globals.Call("Save_GameData", UserLoginData.UserId, UserLoginData.RefreshToken);
+                    Globals.Set("player_token", UserLoginData.IdToken);
+                    Globals.Set("player_local_id", UserLoginData.UserId);
+                    Globals.Call("userdata_save", UserLoginData.UserId, UserLoginData.RefreshToken);
 
                 }
                 else
@@ -93,7 +93,7 @@ namespace SpaceRider_Client.Global
         {
             try
             {
-                  string path = Globals.Get("game/Token").ToString();
+                  string path = Globals.Get("player_token").ToString();
             httpRequest.Request(FireBaseDB + ("/firebase_pool/scores.json?access_token=" + path), null, true, HTTPClient.Method.Get, "");
 
             object[] userlogindata = await ToSignal(httpRequest, "request_completed");
@@ -112,7 +112,7 @@ namespace SpaceRider_Client.Global
         {
           try
           {
-               string path = Globals.Get("game/Token").ToString();
+               string path = Globals.Get("player_token").ToString();
             string json = JsonConvert.SerializeObject(new Dictionary<string, PlayerGameInfo>() {
                 { UserLoginData.UserId, new PlayerGameInfo(){Name = name, PlayerScore = score } }
                 });
@@ -138,8 +138,8 @@ namespace SpaceRider_Client.Global
         {
            try
            {
-               string path = Globals.Get("game/Token").ToString();
-            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = Globals.Get("game/Player_Name").ToString(), PlayerScore = score});
+               string path = Globals.Get("player_token").ToString();
+            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = Globals.Get("player_name").ToString(), PlayerScore = score});
             string urlPath = "/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path;
             httpRequest.Request(FireBaseDB + urlPath , null, true, HTTPClient.Method.Patch, json);
             object[] data = await ToSignal(httpRequest, "request_completed");
@@ -162,8 +162,8 @@ namespace SpaceRider_Client.Global
         {
           try
           {
-                string path = Globals.Get("game/Token").ToString();
-            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = name, PlayerScore = int.Parse(Globals.Get("game/Player_Score").ToString())});
+                string path = Globals.Get("player_token").ToString();
+            string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = name, PlayerScore = int.Parse(Globals.Get("player_highest_score").ToString())});
             httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path), null, true, HTTPClient.Method.Patch, json);
             object[] data = await ToSignal(httpRequest, "request_completed");
             if ((int)(data[1]) == 200)
