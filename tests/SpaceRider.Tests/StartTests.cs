@@ -47,7 +47,7 @@ public class StartTests
         game.Until(() => game.Node<Node2D>("/root/main_scene/player").Position.y > 2100);
         Assert.Equal("", game.Animation("/root/main_scene/player/AnimationPlayer"));
 
-        game.Run("set /root/global_variables player_fuel 0", "frames 1");
+        game.Run("set /root/global_variables player_fuel 0");
         game.Frames(1);
         Assert.Equal("explosion", game.Animation("/root/main_scene/player/AnimationPlayer"));
         Assert.Equal(3, game.Global("player_highest_score"));
@@ -132,7 +132,7 @@ public class StartTests
         game.Run("emit /root/main_scene/ShipStand/HolderArea body_exited /root/main_scene/player");
         Assert.Equal(("loose", 1f), (stand.CurrentAnimation, stand.GetPlayingSpeed()));
 
-        game.Run("emit /root/main_scene/Sparkle/Notifier screen_exited", "frames 1");
+        game.Run("emit /root/main_scene/Sparkle/Notifier screen_exited");
         game.Frames(1);
         Assert.False(game.Has("/root/main_scene/Sparkle"));
     }

@@ -51,9 +51,14 @@ namespace SpaceRider.scripts
 
         static string FilePath(string name) => Path.Combine(OS.GetUserDataDir(), name);
 
+        static string Read(string name)
+        {
+            return File.Exists(FilePath(name)) ? File.ReadAllText(FilePath(name)) : "";
+        }
+
         static T Load<T>(string name) where T : class
         {
-            return File.Exists(FilePath(name)) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(FilePath(name))) : null;
+            return JsonConvert.DeserializeObject<T>(Read(name));
         }
 
         static void Save(string name, object data)
@@ -73,7 +78,7 @@ namespace SpaceRider.scripts
 
         string userdata_load()
         {
-            return File.Exists(FilePath("user_data.json")) ? File.ReadAllText(FilePath("user_data.json")) : "";
+            return Read("user_data.json");
         }
 
         void userdata_save(string userId, string refreshToken)
