@@ -61,9 +61,13 @@ namespace Godot
         public void Set(string property, object value)
         {
             FieldInfo field = Find(type => type.GetField(property, Members));
+            if (field != null)
+            {
+                field.SetValue(this, Coerce(value, field.FieldType));
+                return;
+            }
             PropertyInfo info = Find(type => type.GetProperty(property, Members));
-            if (field != null) field.SetValue(this, Coerce(value, field.FieldType));
-            else if (info != null) info.SetValue(this, Coerce(value, info.PropertyType));
+            if (info != null) info.SetValue(this, Coerce(value, info.PropertyType));
             else Missing(property);
         }
 
