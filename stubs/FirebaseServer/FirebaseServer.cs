@@ -16,6 +16,7 @@ public class FirebaseServer
     readonly HttpListener listener = new HttpListener();
     readonly Dictionary<string, string> userByRefreshToken = new Dictionary<string, string>();
     readonly HashSet<string> idTokens = new HashSet<string>();
+    readonly HashSet<string> revokedUsers = new HashSet<string>();
 
     /// <summary>The database's scores object: user id to {Name, PlayerScore}; lock it to change it from outside.</summary>
     public JObject Scores { get; } = new JObject();
@@ -53,6 +54,12 @@ public class FirebaseServer
         }
     }
 
+    /// <summary>The user's refresh tokens answer TOKEN_EXPIRED from now on, as when the credential is no longer valid.</summary>
+    public void RevokeTokens(string userId)
+    {
+        lock (Scores) revokedUsers.Add(userId);
+    }
+
     static JObject Error(string message) => new JObject { ["error"] = new JObject { ["message"] = message } };
 
     JObject SignIn(string userId)
@@ -72,8 +79,9 @@ public class FirebaseServer
         if (path == "/v1/token" && request.HttpMethod == "POST")
         {
             string refreshToken = (string)JObject.Parse(body)["refresh_token"] ?? "";
-            return userByRefreshToken.TryGetValue(refreshToken, out string userId)
-                ? (200, SignIn(userId)) : (400, Error("INVALID_REFRESH_TOKEN"));
+            if (!userByRefreshToken.TryGetValue(refreshToken, out string userId))
+                return (400, Error("INVALID_REFRESH_TOKEN"));
+            return revokedUsers.Contains(userId) ? (400, Error("TOKEN_EXPIRED")) : (200, SignIn(userId));
         }
         if (!path.StartsWith(ScoresPath) || !path.EndsWith(".json"))
             return (404, Error("NOT_FOUND"));

@@ -46,7 +46,7 @@ public class FirebaseTests
     }
 
     [Fact]
-    public void AReturningPlayerSignsInWithTheTokenAndAnUnknownTokenFallsBackToANewUser()
+    public void AReturningPlayerSignsInWithTheTokenAndAnUnknownOrExpiredTokenFallsBackToANewUser()
     {
         var first = new Game();
         string id = first.SignedIn();
@@ -61,6 +61,10 @@ public class FirebaseTests
         string newId = lost.SignedIn();
         Assert.NotEqual(id, newId);
         Assert.Contains(newId, (string)lost.Node("/root/global_variables").Call("userdata_load"));
+
+        Game.Server.RevokeTokens(newId);
+        var expired = new Game(userData: first.UserData);
+        Assert.NotEqual(newId, expired.SignedIn());
     }
 
     [Fact]

@@ -23,6 +23,7 @@ public class StartTests
         Assert.Equal(new Vector2(720, -2120), game.Node<Node2D>("/root/main_scene/pickups/star").Position);
         Assert.Equal(new Vector2(0, -2120), game.Node<Node2D>("/root/main_scene/pickups/score_checkpoint").Position);
         Assert.Equal(new Vector2(720, -2590), game.Node<Node2D>("/root/main_scene/UnlimitedEnemies").Position);
+        Assert.Equal(-1590, game.Node<Node2D>("/root/main_scene/height_progress").Position.y);
 
         // set_value gave the checkpoint its new height: passing it moves it one point above that.
         game.Run("emit /root/main_scene/pickups/score_checkpoint body_entered /root/main_scene/player");

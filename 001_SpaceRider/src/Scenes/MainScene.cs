@@ -113,7 +113,7 @@ namespace SpaceRider.scenes
                 Vector2 checkpoint = (Vector2)Utils.Call("GetPositionByName", "check_point");
                 check_point.Position = checkpoint;
                 check_point.Call("set_value", checkpoint.y);
-                height_progress.Position = new Vector2(0, Position.y);
+                height_progress.Position = new Vector2(0, player_.Position.y);
                 // Enemies restart 1000 units above the ship.
                 enemyUnlimited.Position = new Vector2(720, player_.Position.y - 1000);
             }

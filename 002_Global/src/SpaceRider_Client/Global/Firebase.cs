@@ -75,8 +75,7 @@ namespace SpaceRider_Client.Global
                 else
                 {
                     FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(AsciiDecode.GetString((byte[])userlogindata[3]));
-                    if (!er.Error.Message.Contains("TOKEN_EXPIRED"))
-                        SignInAnonymously(httpRequest);
+                    SignInAnonymously(httpRequest);
                     GD.Print(er.Error.Message);
                 }
 

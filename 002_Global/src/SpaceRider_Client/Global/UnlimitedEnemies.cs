@@ -135,6 +135,7 @@ namespace SpaceRider_Client.Global
 				((Node2D)powerUp).Position = new Vector2(spawnPositionX, Position.y);
 				MainScene.AddChild(powerUp);
 				EnemyPerPowerUp = 0;
+				enemy.QueueFree();
 				return;
 			}
 
