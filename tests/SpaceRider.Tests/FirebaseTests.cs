@@ -86,16 +86,12 @@ public class FirebaseTests
     }
 
     [Fact]
-    public void TheLeaderboardBouncesTheOwnRowMarksAnAbsentPlayerAndAsksAgainWhenEmpty()
+    public void TheLeaderboardBouncesTheOwnRowAndMarksAnAbsentPlayer()
     {
         var game = new Game();
         string id = game.SignedIn();
-        SetScores();
-        game.Run("emit /root/main_scene/GUI/ScoreBoardBtn released");
-        game.Frames(30);
-        Assert.Equal(1, game.Node(Rows).GetChildCount());
-
         SetScores(("other", "Rider", 10), (id, "Player", 20));
+        game.Run("emit /root/main_scene/GUI/ScoreBoardBtn released");
         game.Until(() => game.Node(Rows).GetChildCount() == 3);
         Assert.Equal(new[] { "1", "Player", "20" }, Shown(game, 1));
         Assert.True(Bounced(game, 1));

@@ -40,7 +40,9 @@ namespace SpaceRider.scenes.addons
         }
         private void OnPlayerShrink()
         {
+            Tween?.QueueFree();
             Tween = new Tween();
+            AddChild(Tween);
             Width = 125;
             TrailLength = 4;
 

@@ -10,7 +10,7 @@ namespace SpaceRider_Client.Global
 {
     public class Firebase : Node
     {
-        private ASCIIEncoding AsciiDecode;
+        private UTF8Encoding AsciiDecode;
         private AnonymousUser UserLoginData;
         private Node Globals;
         protected static string FireBaseDB { get; set; }
@@ -24,7 +24,7 @@ namespace SpaceRider_Client.Global
             Globals = GetNode($"/root/global_variables");
             SignInURL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=" + APIKey; ;
             TokenSignInURL = "https://securetoken.googleapis.com/v1/token?key=" + APIKey;
-            AsciiDecode = new ASCIIEncoding();
+            AsciiDecode = new UTF8Encoding();
         }
         public async void SignInAnonymously(HTTPRequest httpRequest)
         {

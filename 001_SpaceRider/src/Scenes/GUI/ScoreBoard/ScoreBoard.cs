@@ -62,14 +62,14 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
             {
                 if (responseCode == 200)
                 {
-                    ASCIIEncoding ascii = new ASCIIEncoding();
-                    Data data = IsNameChange ? null : JsonConvert.DeserializeObject<Data>("{scores:" + ascii.GetString(body) + '}');
+                    UTF8Encoding utf8 = new UTF8Encoding();
+                    Data data = IsNameChange ? null : JsonConvert.DeserializeObject<Data>("{scores:" + utf8.GetString(body) + '}');
                     IsNameChange = false;
                     if (data?.Scores?.Count > 0)
                     {
                         OrderScores(data);
                     }
-                    else
+                    else if (data == null)
                     {
                         Firebase.Call("GetScores", HTTPRequest);
                     }

@@ -27,6 +27,10 @@ namespace SpaceRider.scenes.pickups.PowerUps
                 player.GetNode<AnimationPlayer>("AnimationPlayer").Play("shielded");
                 player.AddChild(Shield);
             }
+            else
+            {
+                Shield.QueueFree();
+            }
             
         }
     }
