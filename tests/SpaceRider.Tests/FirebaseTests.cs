@@ -23,6 +23,14 @@ public class FirebaseTests
         }
     }
 
+    /// <summary>Signed in, and the first start's own score row is on the server, so later rows set by a test stay.</summary>
+    static string Saved(Game game)
+    {
+        string id = game.SignedIn();
+        game.Until(() => Row(id) != null);
+        return id;
+    }
+
     static string[] Shown(Game game, int row)
     {
         Node shown = game.Node(Rows).GetChild(row);
@@ -71,7 +79,7 @@ public class FirebaseTests
     public void TheLeaderboardShowsTheTopTenAndThePlayersOwnRank()
     {
         var game = new Game();
-        string id = game.SignedIn();
+        string id = Saved(game);
         SetScores(Enumerable.Range(1, 11).Select(i => ($"other{i}", $"Rider{i}", 100 * i)).Append((id, "Player", 50)).ToArray());
 
         game.Run("emit /root/main_scene/GUI/ScoreBoardBtn released");
@@ -89,7 +97,7 @@ public class FirebaseTests
     public void TheLeaderboardBouncesTheOwnRowAndMarksAnAbsentPlayer()
     {
         var game = new Game();
-        string id = game.SignedIn();
+        string id = Saved(game);
         SetScores(("other", "Rider", 10), (id, "Player", 20));
         game.Run("emit /root/main_scene/GUI/ScoreBoardBtn released");
         game.Until(() => game.Node(Rows).GetChildCount() == 3);
@@ -108,7 +116,7 @@ public class FirebaseTests
     public void ABadNameIsRefusedAndAGoodOneIsSentSavedAndShown()
     {
         var game = new Game();
-        string id = game.SignedIn();
+        string id = Saved(game);
         SetScores((id, "Player", 5));
         game.Run("emit /root/main_scene/GUI/ScoreBoardBtn released");
         game.Until(() => game.Node(Rows).GetChildCount() == 2);
