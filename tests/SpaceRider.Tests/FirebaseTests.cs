@@ -45,11 +45,10 @@ public class FirebaseTests
         var game = new Game();
         Assert.True(game.Has("/root/main_scene/GUI"));
         Assert.Equal("hide", game.Animation("/root/main_scene/GUI/AnimationPlayer"));
-        string id = game.SignedIn();
+        string id = Saved(game);
 
         Assert.NotEqual("", game.Global("player_token"));
         Assert.Contains("RefreshToken", (string)game.Node("/root/global_variables").Call("userdata_load"));
-        game.Until(() => Row(id) != null);
         Assert.Equal(new JObject { ["Name"] = "Player", ["PlayerScore"] = 0 }, Row(id));
     }
 
