@@ -9,35 +9,35 @@ namespace SpaceRider.scenes.AI
         private KinematicBody2D Player;
         private Node Globals;
 
-        // Check Condition Flag 
-        private bool Flag;
+        // Cleared once the player has exploded
+        private bool CanExplode;
         public override void _Ready()
         {
             HeightProgress = (Position2D)GetNode("/root/main_scene/height_progress");
             Player = (KinematicBody2D)GetNode("/root/main_scene/player");
             Globals = GetNode("/root/global_variables");
 
-            Flag = true;
+            CanExplode = true;
         }
         public override void _Process(float delta)
         {
             /* 
-             * If The Player Is 2000 Or More Above The Height Progress
+             * If The Player Is 2000 Or More Below The Height Progress
              * And Player Fuel <= 0 The Player Explodes And The Game Is Over
              *  
-             * Flag Checking For Call PlayerExplosion Once 
+             * CanExplode Checked So PlayerExplosion Is Called Once 
              */
-            if (Flag)
+            if (CanExplode)
             {
                 float fuel = (float)Globals.Get("player_fuel");
-                float playerPositionY = HeightProgress.Position.y;
-                float positonY = Player.Position.y;
+                float heightProgressY = HeightProgress.Position.y;
+                float playerPositionY = Player.Position.y;
 
-                if ((playerPositionY - positonY) <= -2000)
+                if ((heightProgressY - playerPositionY) <= -2000)
                 {
                     if (fuel <= 0)
                     {
-                        Flag = false;
+                        CanExplode = false;
                         Player.Call("player_explosion");
                         Globals.Call("game_over");
                     }

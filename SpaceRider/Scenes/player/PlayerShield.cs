@@ -13,20 +13,20 @@ namespace SpaceRider.scenes.player
         {
         
             Animation = GetNode<AnimationPlayer>("AnimationPlayer");
-            Animation.Connect("animation_finished", this, "OnAnimayionFinished");
+            Animation.Connect("animation_finished", this, "OnAnimationFinished");
             Animation.Play("applied");
         }
         /// <summary>
         /// When the applied animation ends, this moves on to glowing, then disconnects so it runs
         /// only once.
         /// </summary>
-        void OnAnimayionFinished(string animationName)
+        void OnAnimationFinished(string animationName)
         {
             if(animationName == "applied")
             {
                 Animation.Play("glowing");
             }
-            Animation.Disconnect("animation_finished", this, "OnAnimayionFinished");
+            Animation.Disconnect("animation_finished", this, "OnAnimationFinished");
         }
     }
 }

@@ -14,10 +14,10 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
     public class ScoreBoard : CanvasLayer
     {
         private TouchScreenButton CloseBtn;
-        private TouchScreenButton SavenameBtn;
+        private TouchScreenButton SaveNameBtn;
 
         private LineEdit NameField;
-        private AnimationPlayer WrondTextAnimation;
+        private AnimationPlayer WrongTextAnimation;
 
         private HTTPRequest HTTPRequest;
         private Node Firebase;
@@ -28,7 +28,7 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
         private PackedScene OneUserDataRow;
         private int UserIndex = 0;
 
-        private Label LoadingIndecator;
+        private Label LoadingIndicator;
 
         private bool IsNameChange = false;
         
@@ -40,13 +40,13 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
             CloseBtn = GetNode<TouchScreenButton>("Background/CloseBtn");
             CloseBtn.Connect("released", this, "OnCloseButtonPress");
 
-            SavenameBtn = GetNode<TouchScreenButton>("Background/SaveButton");
-            SavenameBtn.Connect("released", this, "OnSaveeButtonPress");
+            SaveNameBtn = GetNode<TouchScreenButton>("Background/SaveButton");
+            SaveNameBtn.Connect("released", this, "OnSaveButtonPress");
 
             NameField = GetNode<LineEdit>("Background/Name");
-            WrondTextAnimation = GetNode<AnimationPlayer>("WrondTextAnimation");
+            WrongTextAnimation = GetNode<AnimationPlayer>("WrondTextAnimation");
 
-            LoadingIndecator = GetNode<Label>("Background/wait");
+            LoadingIndicator = GetNode<Label>("Background/wait");
 
             HTTPRequest = GetNode<HTTPRequest>("HTTPRequest");
             HTTPRequest.Connect("request_completed", this, "OnHttpRequestResponse");
@@ -84,20 +84,20 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
         {
             this.QueueFree();
         }
-        private void OnSaveeButtonPress()
+        private void OnSaveButtonPress()
         {
             // Get Bad Words List 
             List<string> badWords = BadWords;
             string newname = NameField.Text;
             if (badWords.Any(word => newname.ToLower().Contains(word)))
             {
-                WrondTextAnimation.Play("WrongName");
+                WrongTextAnimation.Play("WrongName");
                 return;
             }
 
 
             // Show Loading Text
-            LoadingIndecator.Visible = true;
+            LoadingIndicator.Visible = true;
 
             Firebase.Call("UpdatePlayerName", HTTPRequest, newname);
             Globals.Call("player_name_save", newname);
@@ -117,7 +117,7 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
             try
             {
                 // Hide Loading Text
-                LoadingIndecator.Visible = false;
+                LoadingIndicator.Visible = false;
 
                 List<KeyValuePair<string, PlayerGameInfo>> ScoreList = data.Scores.OrderByDescending(oneScore => oneScore.Value.PlayerScore).ToList();
 
