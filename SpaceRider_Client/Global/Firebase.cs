@@ -10,7 +10,7 @@ namespace SpaceRider_Client.Global
 {
     public class Firebase : Node
     {
-        private UTF8Encoding AsciiDecode;
+        private UTF8Encoding Utf8;
         private AnonymousUser UserLoginData;
         private Node Globals;
         protected static string FireBaseDB { get; set; }
@@ -21,22 +21,22 @@ namespace SpaceRider_Client.Global
         public override void _Ready()
         {
 
-            Globals = GetNode($"/root/global_variables");
-            SignInURL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=" + APIKey; ;
+            Globals = GetNode("/root/global_variables");
+            SignInURL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=" + APIKey;
             TokenSignInURL = "https://securetoken.googleapis.com/v1/token?key=" + APIKey;
-            AsciiDecode = new UTF8Encoding();
+            Utf8 = new UTF8Encoding();
         }
         public async void SignInAnonymously(HTTPRequest httpRequest)
         {
         try{
             Dictionary<string, bool> postData = new Dictionary<string, bool>();
             postData.Add("returnSecureToken", true);
-            httpRequest.Request(SignInURL, null, true, HTTPClient.Method.Post, Newtonsoft.Json.JsonConvert.SerializeObject(postData));
+            httpRequest.Request(SignInURL, null, true, HTTPClient.Method.Post, JsonConvert.SerializeObject(postData));
 
             object[] userlogindata = await ToSignal(httpRequest, "request_completed");
             if ((int)(userlogindata[1]) == 200)
             {
-                UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(Utf8.GetString((byte[])userlogindata[3]));
                 Globals.Set("player_token", UserLoginData.IdToken);
                 Globals.Set("player_local_id", UserLoginData.UserId);
                 Globals.Call("userdata_save", UserLoginData.UserId, UserLoginData.RefreshToken );
@@ -44,7 +44,7 @@ namespace SpaceRider_Client.Global
             }
             else
             {
-                FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(Utf8.GetString((byte[])userlogindata[3]));
                 GD.Print(er.Error.Message);
             }
         }catch(Exception E){
@@ -66,7 +66,7 @@ namespace SpaceRider_Client.Global
                 object[] userlogindata = await ToSignal(httpRequest, "request_completed");
                 if ((int)(userlogindata[1]) == 200)
                 {
-                    UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                    UserLoginData = JsonConvert.DeserializeObject<AnonymousUser>(Utf8.GetString((byte[])userlogindata[3]));
                     Globals.Set("player_token", UserLoginData.IdToken);
                     Globals.Set("player_local_id", UserLoginData.UserId);
                     Globals.Call("userdata_save", UserLoginData.UserId, UserLoginData.RefreshToken);
@@ -74,7 +74,7 @@ namespace SpaceRider_Client.Global
                 }
                 else
                 {
-                    FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(AsciiDecode.GetString((byte[])userlogindata[3]));
+                    FirebaseGeneralError er = JsonConvert.DeserializeObject<FirebaseGeneralError>(Utf8.GetString((byte[])userlogindata[3]));
                     SignInAnonymously(httpRequest);
                     GD.Print(er.Error.Message);
                 }
@@ -92,13 +92,13 @@ namespace SpaceRider_Client.Global
         {
             try
             {
-                  string path = Globals.Get("player_token").ToString();
-            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores.json?access_token=" + path), null, true, HTTPClient.Method.Get, "");
+                  string token = Globals.Get("player_token").ToString();
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores.json?access_token=" + token), null, true, HTTPClient.Method.Get, "");
 
-            object[] userlogindata = await ToSignal(httpRequest, "request_completed");
-            if ((int)(userlogindata[1]) != 200)
+            object[] data = await ToSignal(httpRequest, "request_completed");
+            if ((int)(data[1]) != 200)
             {
-                GD.Print(AsciiDecode.GetString((byte[])userlogindata[3]));
+                GD.Print(Utf8.GetString((byte[])data[3]));
             }
             }
             catch (Exception E)
@@ -111,20 +111,20 @@ namespace SpaceRider_Client.Global
         {
           try
           {
-               string path = Globals.Get("player_token").ToString();
+               string token = Globals.Get("player_token").ToString();
             string json = JsonConvert.SerializeObject(new Dictionary<string, PlayerGameInfo>() {
                 { UserLoginData.UserId, new PlayerGameInfo(){Name = name, PlayerScore = score } }
                 });
-            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/.json?access_token=" + path), null, true, HTTPClient.Method.Patch, json);
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/.json?access_token=" + token), null, true, HTTPClient.Method.Patch, json);
             GD.Print(json);
             object[] data = await ToSignal(httpRequest, "request_completed");
             if ((int)(data[1]) == 200)
             {
-                GD.Print("Player saved on database. ", AsciiDecode.GetString((byte[])data[3]));
+                GD.Print("Player saved on database. ", Utf8.GetString((byte[])data[3]));
             }
             else
             {
-                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+                GD.Print(Utf8.GetString((byte[])data[3]));
             }
           }
           catch (System.Exception E)
@@ -137,18 +137,18 @@ namespace SpaceRider_Client.Global
         {
            try
            {
-               string path = Globals.Get("player_token").ToString();
+               string token = Globals.Get("player_token").ToString();
             string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = Globals.Get("player_name").ToString(), PlayerScore = score});
-            string urlPath = "/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path;
+            string urlPath = "/firebase_pool/scores/" + UserLoginData.UserId + ".json?access_token=" + token;
             httpRequest.Request(FireBaseDB + urlPath , null, true, HTTPClient.Method.Patch, json);
             object[] data = await ToSignal(httpRequest, "request_completed");
             if ((int)(data[1]) == 200)
             {
-                GD.Print("Player's score was updated. ", AsciiDecode.GetString((byte[])data[3]));
+                GD.Print("Player's score was updated. ", Utf8.GetString((byte[])data[3]));
             }
             else
             {
-                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+                GD.Print(Utf8.GetString((byte[])data[3]));
             }
            }
            catch (System.Exception E)
@@ -161,17 +161,17 @@ namespace SpaceRider_Client.Global
         {
           try
           {
-                string path = Globals.Get("player_token").ToString();
+                string token = Globals.Get("player_token").ToString();
             string json = JsonConvert.SerializeObject(new PlayerGameInfo(){Name = name, PlayerScore = int.Parse(Globals.Get("player_highest_score").ToString())});
-            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/" + (string)UserLoginData.UserId + ".json?access_token=" + path), null, true, HTTPClient.Method.Patch, json);
+            httpRequest.Request(FireBaseDB + ("/firebase_pool/scores/" + UserLoginData.UserId + ".json?access_token=" + token), null, true, HTTPClient.Method.Patch, json);
             object[] data = await ToSignal(httpRequest, "request_completed");
             if ((int)(data[1]) == 200)
             {
-                GD.Print("Player's name was updated ", AsciiDecode.GetString((byte[])data[3]));
+                GD.Print("Player's name was updated ", Utf8.GetString((byte[])data[3]));
             }
             else
             {
-                GD.Print(AsciiDecode.GetString((byte[])data[3]));
+                GD.Print(Utf8.GetString((byte[])data[3]));
             }
           }catch (System.Exception E)
           {
