@@ -17,38 +17,13 @@ namespace SpaceRider_Client.Global
 		private PackedScene EnemySpawn;
 		private PackedScene PowerUpsSpawn;
 
-		private int MotionSpeed
-		{
-			get => motionSpeed;
-			set => motionSpeed = value;
-		}
-		private int motionSpeed = -3800;
-		private float SpawnOffset
-		{
-			get => spawnOffset;
-			set => spawnOffset = value;
-		}
-		private float spawnOffset = -1000f;
-		private bool IsGenerating
-		{
-			get => isGenerating;
-			set => isGenerating = value;
-		}
-		private bool isGenerating;
+		private int MotionSpeed { get; set; } = -3800;
+		private float SpawnOffset { get; set; } = -1000f;
+		private bool IsGenerating { get; set; }
 
-		private int IsMoving
-		{
-			get => isMoving;
-			set => isMoving = value;
-		}
-		private int isMoving;
+		private int IsMoving { get; set; }
 
-		private Vector2 Motion
-		{
-			get => motion;
-			set => motion = value;
-		}
-		private Vector2 motion;
+		private Vector2 Motion { get; set; }
 
 		private Timer SpeedChangerTimer;
 		private Timer SpawnChangerTimer;
@@ -103,11 +78,11 @@ namespace SpaceRider_Client.Global
 				IsMoving = 0;
 			}
 			Motion = new Vector2(0, MotionSpeed * IsMoving);
-			MoveAndSlide(Motion, null, false);
+			MoveAndSlide(Motion);
 		}
 
 		private void OnSpeedTimerElapsed() {
-			System.Random Generator = new System.Random();
+			Random Generator = new Random();
 			MotionSpeed = Generator.Next(-3800, -2800);
 			if ((int)Globals.Get(StringTable.Get(1462)) > 100)
 			{
@@ -125,21 +100,21 @@ namespace SpaceRider_Client.Global
 
 		private void SpawnEnemy() {
 			Position2D enemy = (Position2D)EnemySpawn.Instance();
-			float spawnPositionX = new System.Random().Next(2) == 0 ? ((Node2D)LeftEnemiesGen).GlobalPosition.x : ((Node2D)RightEnemiesGen).GlobalPosition.x;
+			float spawnPositionX = new Random().Next(2) == 0 ? LeftEnemiesGen.GlobalPosition.x : RightEnemiesGen.GlobalPosition.x;
 
 			EnemyPerPowerUp++;
 
 			if (EnemyPerPowerUp == PowerUpsSpawnSpeed)
 			{
 				Position2D powerUp = (Position2D)PowerUpsSpawn.Instance();
-				((Node2D)powerUp).Position = new Vector2(spawnPositionX, Position.y);
+				powerUp.Position = new Vector2(spawnPositionX, Position.y);
 				MainScene.AddChild(powerUp);
 				EnemyPerPowerUp = 0;
 				enemy.QueueFree();
 				return;
 			}
 
-			((Node2D)enemy).Position = new Vector2(spawnPositionX, Position.y);
+			enemy.Position = new Vector2(spawnPositionX, Position.y);
 			MainScene.AddChild(enemy);
 		}
 	}
