@@ -86,10 +86,8 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
         }
         private void OnSaveButtonPress()
         {
-            // Get Bad Words List 
-            List<string> badWords = BadWords;
             string newname = NameField.Text;
-            if (badWords.Any(word => newname.ToLower().Contains(word)))
+            if (BadWords.Any(word => newname.ToLower().Contains(word)))
             {
                 WrongTextAnimation.Play("WrongName");
                 return;
@@ -158,10 +156,8 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
                     if (UserIndex > 9)
                     {
                         KeyValuePair<string, PlayerGameInfo> OneScore = ScoreList[UserIndex];
-                        int count2 = UserIndex + 1;
-
                         HBoxContainer userDataRow = (HBoxContainer)OneUserDataRow.Instance();
-                        userDataRow.Set("Rank", $"{count2}");
+                        userDataRow.Set("Rank", $"{UserIndex + 1}");
                         userDataRow.Set("UserName", OneScore.Value?.Name ?? "");
                         userDataRow.Set("Score", $"{OneScore.Value?.PlayerScore}");
 
@@ -175,7 +171,7 @@ namespace SpaceRider.scenes.GUI.ScoreBoard
 
                     // For Player Who Are not In Top 10
                     HBoxContainer userDataRow = (HBoxContainer)OneUserDataRow.Instance();
-                    userDataRow.Set("Rank", $"+20");
+                    userDataRow.Set("Rank", "+20");
                     userDataRow.Set("UserName", $"{Globals.Get("player_name")}");
                     userDataRow.Set("Score", $"{Globals.Get("player_highest_score")}");
                     userDataRow.GetNode<AnimationPlayer>("BounceAnimation").Play("bounce");

@@ -34,7 +34,7 @@ namespace SpaceRider.scenes.pickups.PowerUps
             RandomSide = Position.x <= 0 ? 1 : -1;
             Random random = new Random();
             // With the default export the speed ends up between 170 and 219.
-            PowerUpSpeed += (int)random.Next(50);
+            PowerUpSpeed += random.Next(50);
         }
         int RandomSide { get; set; }
 
